@@ -91,6 +91,7 @@ public class BBGameControlMP : Photon.MonoBehaviour
 	bool waitingForAlertResponce;
 
 	IEnumerator Start() {
+		EtceteraAndroid.alertButtonClickedEvent += gotResponceForAlert;
 		_NGuiLabelTIME = GameObject.Find("UILabelTIME").GetComponent<UILabel>();
 		
 		currentSecond = maxSecondToMove;
@@ -661,6 +662,10 @@ public class BBGameControlMP : Photon.MonoBehaviour
 		waitingForAlertResponce = true;
 	}
 
+
+	void OnDestroy() {
+		EtceteraAndroid.alertButtonClickedEvent -= gotResponceForAlert;
+	}
 
 	void gotResponceForAlert(string positiveButt) {
 
