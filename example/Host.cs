@@ -18,7 +18,8 @@ public class Host
 		while ((line = Console.ReadLine()) != null && line != "quit")
 		{
 			if (Console.IsInputRedirected) Console.WriteLine("> " + line);
-			host.Execute(line);
+			try { host.Execute(line); }
+			catch (Exception e) { Console.WriteLine("(cannot do that now: " + e.Message + ")"); }
 		}
 	}
 

@@ -210,13 +210,12 @@ public class Scr_ChessEngine : MonoBehaviour
 	{
 		gameplay.SetMesagesText("CPU is thinking...");
 		yield return null;
-		gameplay.SetMesagesText(string.Empty);
-		if (gameOver || !cpuPlays[Turn()])
+		if (!gameOver && cpuPlays[Turn()])
 		{
-			yield break;
+			int move = BestMove(board);
+			Play(move / 64, move % 64, 5);
 		}
-		int move = BestMove(board);
-		Play(move / 64, move % 64, 5);
+		gameplay.SetMesagesText(string.Empty);
 	}
 
 	// Two plies on material: the move whose worst answer leaves the most; the first such move on a tie.
