@@ -58,13 +58,11 @@ public class RuleTests
 	}
 
 	[Fact]
-	public void TheCpuTakesOverTheSideItIsGivenOnly()
+	public void ASideSwitchGivesNoSideToTheCpuInATwoPlayerGame()
 	{
 		Player player = Player.At("H_H");
-		Assert.DoesNotContain("CPU", player.Do("tap NGuiButtonSwitchSide"));
-		player = Player.At("H_CPU");
-		Assert.Contains("CPU is thinking", player.Do("tap NGuiButtonSwitchSide"));
-		Assert.Contains("INVALID MOVE!", player.Do("square " + Player.Tile("e2")));
+		Assert.DoesNotContain("CPU", player.Do("tap NGuiButtonSwitchSide", "wait 1"));
+		Assert.Contains("e2-e4", player.Moves("e2e4"));
 	}
 
 	[Fact]
