@@ -162,8 +162,8 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (GameObject o in objects.Where(o => o.transform.parent == null).ToList()) Destroy(o);
-			objects.Clear(); timers.Clear(); routines.Clear(); later.Clear();
+			Unload();
+			later.Clear();
 			PlayerPrefs.DeleteAll();
 			GUI.pressed = null;
 			Input.mouseUp = false;
@@ -216,14 +216,19 @@ namespace UnityEngine
 		{
 			int index = pendingLevel;
 			pendingLevel = -1;
-			foreach (GameObject o in objects.Where(o => o.transform.parent == null).ToList()) Destroy(o);
-			objects.Clear(); timers.Clear(); routines.Clear();
+			Unload();
 			Application.loadedLevel = index;
 			Debug.Log("[Unity] level loaded: " + levels[index]);
 			loading = true;
 			buildScene(levels[index]);
 			loading = false;
 			foreach (GameObject o in objects.Where(o => o.transform.parent == null && o.activeSelf && !o.asset).ToList()) Wake(o, true);
+		}
+
+		static void Unload()
+		{
+			foreach (GameObject o in objects.Where(o => o.transform.parent == null).ToList()) Destroy(o);
+			objects.Clear(); timers.Clear(); routines.Clear();
 		}
 
 		// Awake and OnEnable when a scene loads or an object is activated; OnDisable when it is deactivated.

@@ -89,7 +89,7 @@ public class Scr_ChessEngine : MonoBehaviour
 		string answer = "6";
 		if (!gameOver && !cpuPlays[Turn()])
 		{
-			bool legal = selected >= 0 && LegalMoves(board).Contains(selected * 64 + s);
+			bool legal = IsLegal(s);
 			if (legal && Math.Abs(board[selected]) == 1 && (y == 0 || y == 7))
 			{
 				answer = "1";
@@ -115,7 +115,7 @@ public class Scr_ChessEngine : MonoBehaviour
 			}
 			SendSquare(s);
 		}
-		else if (selected >= 0 && LegalMoves(board).Contains(selected * 64 + s))
+		else if (IsLegal(s))
 		{
 			Play(selected, s, 5);
 		}
@@ -125,6 +125,12 @@ public class Scr_ChessEngine : MonoBehaviour
 	{
 		// The chooser's codes are the piece types less 2: Knight 0, Bishop 1, Rook 2, Queen 3.
 		Play(selected, x + 8 * y, Convert.ToInt32(v) + 2);
+	}
+
+	// Whether the selected piece may move to s.
+	private bool IsLegal(int s)
+	{
+		return selected >= 0 && LegalMoves(board).Contains(selected * 64 + s);
 	}
 
 	private int Turn()
