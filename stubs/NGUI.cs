@@ -69,4 +69,10 @@ public static class NGUITools
 		child.layer = parent.layer;
 		return child;
 	}
+	// Takes obj out of its parent at once and destroys it.
+	public static void Destroy(Object obj)
+	{
+		if (obj is GameObject go) go.transform.parent = null;
+		Object.Destroy(obj);
+	}
 }

@@ -115,6 +115,8 @@ namespace UnityEngine
 			set { localPosition = parent == null ? value : value - parent.position; }
 		}
 		public Transform FindChild(string name) { return children.FirstOrDefault(c => c.name == name); }
+		public int childCount { get { return children.Count; } }
+		public Transform GetChild(int index) { return children[index]; }
 	}
 
 	public class Behaviour : Component { public bool enabled = true; }

@@ -217,7 +217,7 @@ namespace UnityEngine
 	{
 		public static TouchScreenKeyboard current;
 		public string text;
-		public bool done;
+		public bool done, wasCanceled;
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType type)
 		{
 			Debug.Log("[Keyboard] open: " + text);

@@ -217,7 +217,9 @@ public class JobTests
 		string ranking = player.Do("tap NGuiBaseButtonRANKING");
 		Assert.Matches(@"\[LabelValue\] \d+ - Anna - 7:FR", ranking);
 		Assert.Contains("[img] texture FR", ranking);
+		int rows = GameObject.Find("Table").transform.childCount;
 		Assert.Contains("Anna", player.Do("tap BBNguiButtonRanking"));
+		Assert.Equal(rows, GameObject.Find("Table").transform.childCount);
 		Player.ScoreServerUp(false);
 		Assert.Contains("OPS! ERROR", player.Do("tap BBButtonCLOSE", "tap NGuiBaseButtonRANKING"));
 		Assert.Contains("level loaded: intro", player.Do("tap BBButtonCLOSE"));

@@ -38,6 +38,7 @@ public class BBFinalScore : MonoBehaviour {
 		WWW www = new WWW (GetHighscoreUrl,form);  // here we create a new WWW object whose target url is the webpage to get the list
 		
 		yield return www;
+		for (int i = NGUItableRoot.transform.childCount - 1; i >= 0; i--) NGUITools.Destroy(NGUItableRoot.transform.GetChild(i).gameObject);
 		
 		if (www.text == string.Empty) {
 			

@@ -161,10 +161,10 @@ public class BBGameControlMP : Photon.MonoBehaviour
 
 	void gotCreateRoomButton(GameObject _go) {
 		Debug.Log("gotCreateRoomButton : " + _go.name);
-		UILabelMessageInfo.text = "[99FF66]Creating Game Please Wait...";
 		if (canPlayGame == false) {
 			return;
 		}
+		UILabelMessageInfo.text = "[99FF66]Creating Game Please Wait...";
 
 		PhotonNetwork.playerName = prefix + UILabelPlayerName.text;
 		PhotonNetwork.CreateRoom(roomName, true, true, 2);
@@ -458,7 +458,7 @@ public class BBGameControlMP : Photon.MonoBehaviour
 		Debug.Log("OnPhotonPlayerDisconnected otherPlayer : " + otherPlayer.name + " playersCount : " + _playerCount);
 		
 		if (_infoList) {
-			_infoList.Add("CLEAR");
+			_infoList.Clear();
 		}
 		
 		if (_infoList) {

@@ -39,7 +39,7 @@ public class MultiplayerChat : Photon.MonoBehaviour
 		if (keyboard!=null) {
 			if (keyboard.done && !alradyDoneKeyboard) {			
 
-				chatInput = keyboard.text;
+				chatInput = keyboard.wasCanceled ? string.Empty : keyboard.text;
 				isChatting = false;
 				SendChat();
 			
