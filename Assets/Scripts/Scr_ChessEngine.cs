@@ -31,7 +31,7 @@ public class Scr_ChessEngine : MonoBehaviour
 	public virtual IEnumerator l()
 	{
 		StopAllCoroutines();
-		gameplay = (Scr_Gameplay)GetComponent("Scr_Gameplay");
+		gameplay = GetComponent<Scr_Gameplay>();
 		board = new int[67];
 		for (int x = 0; x < 8; x++)
 		{
@@ -75,7 +75,7 @@ public class Scr_ChessEngine : MonoBehaviour
 		isNOCPU = v;
 		// A board just activated runs Scr_Gameplay.Start first.
 		yield return null;
-		gameplay = (Scr_Gameplay)GetComponent("Scr_Gameplay");
+		gameplay = GetComponent<Scr_Gameplay>();
 		gameplay._BBGameControl.SendMessage("setIfIsNOCPU", v, SendMessageOptions.DontRequireReceiver);
 		if (v)
 		{

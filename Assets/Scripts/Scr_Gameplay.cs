@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityScript.Lang;
 
@@ -44,7 +43,7 @@ public class Scr_Gameplay : MonoBehaviour
 	public string currentHasToMove = string.Empty;
 	public virtual void Start()
 	{
-		_photonView = (PhotonView)GetComponent(typeof(PhotonView));
+		_photonView = GetComponent<PhotonView>();
 		if (_photonView)
 		{
 			Debug.Log("_photonView ******* GOT *******");
@@ -58,35 +57,32 @@ public class Scr_Gameplay : MonoBehaviour
 		square_texture = new Texture[64];
 		int i;
 		int j;
-		for (i = ((int)0); i < 8; i++)
+		for (i = 0; i < 8; i++)
 		{
-			for (j = ((int)0); j < 8; j++)
+			for (j = 0; j < 8; j++)
 			{
-				SetSquareTexture(i, j, ((int)2));
+				SetSquareTexture(i, j, 2);
 			}
 		}
-		; ////////// CREATE 3D BOARD /////////
-		int pcount = ((int)0);
+		////////// CREATE 3D BOARD /////////
+		int pcount = 0;
 		pieces3D = new GameObject[64];
-		for (i = ((int)0); i < 8; i++)
+		for (i = 0; i < 8; i++)
 		{
-			for (j = ((int)0); j < 8; j++)
+			for (j = 0; j < 8; j++)
 			{
 				// pcount equals i * 8 + j, and j sets the x column. This matches the n = i + 8 * j
 				// indexing in Set3DPiece, where i is the column.
-				pieces3D[pcount] = new GameObject("p" + pcount, new Type[] { typeof(MeshFilter), typeof(MeshRenderer) });
+				pieces3D[pcount] = new GameObject("p" + pcount, typeof(MeshFilter), typeof(MeshRenderer));
 				pieces3D[pcount].transform.position = new Vector3(-0.35f + (j * 0.1f), 0, 0.35f - (i * 0.1f));
 				Vector3 vector = pieces3D[pcount].transform.localEulerAngles;
-				float num;
 				// A 270 degree x rotation stands the piece meshes upright on the board.
-				vector.x = num = ((int)270);
-				Vector3 vector2;
-				pieces3D[pcount].transform.localEulerAngles = vector2 = vector;
+				vector.x = 270;
+				pieces3D[pcount].transform.localEulerAngles = vector;
 				pcount++;
 			}
 		}
-		; Scr_ChessEngine cscript = default(Scr_ChessEngine);
-		cscript = (Scr_ChessEngine)GetComponent("Scr_ChessEngine");
+		Scr_ChessEngine cscript = GetComponent<Scr_ChessEngine>();
 		StartCoroutine(cscript.l());
 	}
 	public virtual void Update()
@@ -98,20 +94,20 @@ public class Scr_Gameplay : MonoBehaviour
 		if (isView3D)
 		{
 			bool is3dselect = false;
-			int x2d = ((int)0);
-			int y2d = ((int)0);
+			int x2d = 0;
+			int y2d = 0;
 			// The ray only hits layer 8 (mask 256 = 1 << 8), so pieces and the board mesh never
 			// block square picks.
 			Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 			RaycastHit hit = default(RaycastHit);
-			int layerMask = ((int)256);
-			if (Physics.Raycast(ray, out hit, (int)100, layerMask))
+			int layerMask = 256;
+			if (Physics.Raycast(ray, out hit, 100, layerMask))
 			{
 				// Square colliders are named by their tile number 0..63. Tile 19 gives x2d = 3 and
 				// y2d = 2.
 				int tilenum = UnityBuiltins.parseInt(hit.collider.gameObject.name);
-				x2d = tilenum % ((int)8);
-				y2d = tilenum / ((int)8);
+				x2d = tilenum % 8;
+				y2d = tilenum / 8;
 				is3dselect = true;
 				// Column 0 maps to -0.35 and column 7 to 0.35, 0.1 apart. Rows run the other way
 				// on z. The small y lift keeps the highlight above the board surface.
@@ -122,7 +118,7 @@ public class Scr_Gameplay : MonoBehaviour
 			{
 				squareRollover.renderer.enabled = false;
 			}
-			; if (Input.GetMouseButtonUp(((int)0)))
+			if (Input.GetMouseButtonUp(0))
 			{
 				// Alt-clicks are ignored, so an Alt-drag cannot also make a move.
 				if (is3dselect && !Input.GetKey(KeyCode.LeftAlt) && !Input.GetKey(KeyCode.RightAlt))
@@ -145,7 +141,7 @@ public class Scr_Gameplay : MonoBehaviour
 							ReleaseSquareButton(x2d, y2d);
 							return;
 						}
-						; _BBGameControl.SendMessage("addMessageInfo", "INVALID TOUCH...");
+						_BBGameControl.SendMessage("addMessageInfo", "INVALID TOUCH...");
 					}
 					else
 					{
@@ -161,62 +157,62 @@ public class Scr_Gameplay : MonoBehaviour
 	}
 	public virtual void OnGUI()
 	{
-		GUI.Label(new Rect(((int)616), ((int)480), ((int)210), ((int)20)), mesagesText);
+		GUI.Label(new Rect(616, 480, 210, 20), mesagesText);
 		// The value 0 means no popup and 23 means the promotion chooser. Any other value shows the
 		// end-of-game popup.
-		if (isEndGamePopup != ((int)0) && isEndGamePopup != ((int)23))
+		if (isEndGamePopup != 0 && isEndGamePopup != 23)
 		{
-			GUI.DrawTexture(new Rect(((int)140), ((int)124), ((int)256), ((int)128)), popupBackTexture);
+			GUI.DrawTexture(new Rect(140, 124, 256, 128), popupBackTexture);
 			if (isEndGamePopup == 1)
 			{
-				GUI.Label(new Rect(((int)140), ((int)152), ((int)256), ((int)20)), "End Game by Checkmate", textPopupStyle);
-				GUI.Label(new Rect(((int)140), ((int)172), ((int)256), ((int)20)), "You Lost", textPopupStyle);
+				GUI.Label(new Rect(140, 152, 256, 20), "End Game by Checkmate", textPopupStyle);
+				GUI.Label(new Rect(140, 172, 256, 20), "You Lost", textPopupStyle);
 			}
 			if (isEndGamePopup == 2)
 			{
-				GUI.Label(new Rect(((int)140), ((int)152), ((int)256), ((int)20)), "End Game by Checkmate", textPopupStyle);
-				GUI.Label(new Rect(((int)140), ((int)172), ((int)256), ((int)20)), "You Won", textPopupStyle);
+				GUI.Label(new Rect(140, 152, 256, 20), "End Game by Checkmate", textPopupStyle);
+				GUI.Label(new Rect(140, 172, 256, 20), "You Won", textPopupStyle);
 			}
 			if (isEndGamePopup == 3)
 			{
-				GUI.Label(new Rect(((int)140), ((int)152), ((int)256), ((int)20)), "End Game by Stalemate", textPopupStyle);
+				GUI.Label(new Rect(140, 152, 256, 20), "End Game by Stalemate", textPopupStyle);
 			}
 			if (isEndGamePopup == 4 && !isOnlineGame)
 			{
-				GUI.Label(new Rect(((int)140), ((int)152), ((int)256), ((int)20)), "You are in check!", textPopupStyle);
+				GUI.Label(new Rect(140, 152, 256, 20), "You are in check!", textPopupStyle);
 			}
 			if (isEndGamePopup == 9)
 			{
-				GUI.Label(new Rect(((int)140), ((int)152), ((int)256), ((int)20)), "End Game by Draw", textPopupStyle);
+				GUI.Label(new Rect(140, 152, 256, 20), "End Game by Draw", textPopupStyle);
 			}
-			if (GUI.Button(new Rect(((int)218), ((int)207), ((int)100), ((int)20)), "OK"))
+			if (GUI.Button(new Rect(218, 207, 100, 20), "OK"))
 			{
 				PopupOkBtnPress();
 			}
 		}
-		if (isEndGamePopup == ((int)23))
+		if (isEndGamePopup == 23)
 		{
-			GUI.DrawTexture(new Rect(((int)140), ((int)124), ((int)256), ((int)128)), popupBackTexture);
-			GUI.Label(new Rect(((int)140), ((int)152), ((int)256), ((int)20)), "Promote to:", textPopupStyle);
-			GUILayout.BeginArea(new Rect(((int)160), ((int)200), ((int)216), ((int)25)));
-			GUILayout.BeginHorizontal(new GUILayoutOption[] {});
+			GUI.DrawTexture(new Rect(140, 124, 256, 128), popupBackTexture);
+			GUI.Label(new Rect(140, 152, 256, 20), "Promote to:", textPopupStyle);
+			GUILayout.BeginArea(new Rect(160, 200, 216, 25));
+			GUILayout.BeginHorizontal();
 			// The numbers passed are the engine's piece codes, not the button order: Queen 3,
 			// Knight 0, Bishop 1, Rook 2.
-			if (GUILayout.Button("Queen", new GUILayoutOption[] {}))
+			if (GUILayout.Button("Queen"))
 			{
-				BtnPromotePress(((int)3));
+				BtnPromotePress(3);
 			}
-			if (GUILayout.Button("Knight", new GUILayoutOption[] {}))
+			if (GUILayout.Button("Knight"))
 			{
-				BtnPromotePress(((int)0));
+				BtnPromotePress(0);
 			}
-			if (GUILayout.Button("Bishop", new GUILayoutOption[] {}))
+			if (GUILayout.Button("Bishop"))
 			{
-				BtnPromotePress(((int)1));
+				BtnPromotePress(1);
 			}
-			if (GUILayout.Button("Rook", new GUILayoutOption[] {}))
+			if (GUILayout.Button("Rook"))
 			{
-				BtnPromotePress(((int)2));
+				BtnPromotePress(2);
 			}
 			GUILayout.EndHorizontal();
 			GUILayout.EndArea();
@@ -224,20 +220,20 @@ public class Scr_Gameplay : MonoBehaviour
 	}
 	public virtual void PopupOkBtnPress()
 	{
-		isEndGamePopup = ((int)0);
+		isEndGamePopup = 0;
 	}
 	public virtual void SwitchViewsPress()
 	{
 		// View switches are blocked while any popup is open, so the promotion square in gox/goy
 		// cannot be lost.
-		if (isEndGamePopup != ((int)0))
+		if (isEndGamePopup != 0)
 		{
 			return;
 		}
-		int i = ((int)0);
+		int i = 0;
 		isView3D = !isView3D;
 		ShowHide3D_Board(isView3D);
-		for (i = ((int)0); i < ((int)64); i++)
+		for (i = 0; i < 64; i++)
 		{
 			// Square colliders are found by their numeric names and only show in 3D. The 2D board
 			// is redrawn from square_info by RemakeTable.
@@ -258,52 +254,48 @@ public class Scr_Gameplay : MonoBehaviour
 	}
 	public virtual void RestartGameBtnPress()
 	{
-		isEndGamePopup = ((int)0);
+		isEndGamePopup = 0;
 		mesagesText = string.Empty;
 		logText = string.Empty;
 		_BBGameControl.SendMessage("addMessageInfo", "CLEAN");
 		_BBGameControl.SendMessage("addMessageInfo", "Game Started WHITE Move");
-		; Scr_ChessEngine cscript = null;
-		cscript = (Scr_ChessEngine)GetComponent("Scr_ChessEngine");
+		Scr_ChessEngine cscript = GetComponent<Scr_ChessEngine>();
 		StartCoroutine(cscript.l());
 	}
 	public virtual void BtnPromotePress(object v)
 	{
-		isEndGamePopup = ((int)0);
-		Scr_ChessEngine cscript = null;
-		cscript = (Scr_ChessEngine)GetComponent("Scr_ChessEngine");
+		isEndGamePopup = 0;
+		Scr_ChessEngine cscript = GetComponent<Scr_ChessEngine>();
 		// gox/goy must still hold the square passed to CanPawnPromote before the popup opened.
 		cscript.promote_val(v, gox, goy);
 	}
 	public virtual void SwitchSidePress()
 	{
-		if (isEndGamePopup != ((int)0))
+		if (isEndGamePopup != 0)
 		{
 			return;
 		}
-		Scr_ChessEngine cscript = null;
-		cscript = (Scr_ChessEngine)GetComponent("Scr_ChessEngine");
+		Scr_ChessEngine cscript = GetComponent<Scr_ChessEngine>();
 		// Both side coroutines are restarted with opposite flags. The order differs so the side
 		// that now belongs to the player starts first.
 		if (whitePlay)
 		{
 			whitePlay = false;
 			playSideText = "You play with Black";
-			StartCoroutine(cscript.pb(((int)0)));
-			StartCoroutine(cscript.pw(((int)1)));
+			StartCoroutine(cscript.pb(0));
+			StartCoroutine(cscript.pw(1));
 		}
 		else
 		{
 			whitePlay = true;
 			playSideText = "You play with White";
-			StartCoroutine(cscript.pw(((int)0)));
-			StartCoroutine(cscript.pb(((int)1)));
+			StartCoroutine(cscript.pw(0));
+			StartCoroutine(cscript.pb(1));
 		}
 	}
 	public virtual void ShowPromote(string v)
 	{
-		Scr_ChessEngine cscript = null;
-		cscript = (Scr_ChessEngine)GetComponent("Scr_ChessEngine");
+		Scr_ChessEngine cscript = GetComponent<Scr_ChessEngine>();
 		// "0" means a normal move, which goes straight to the engine. "1" means a pawn reached
 		// promotion, and the move waits for the chooser. "6" means the move was rejected.
 		if (v == "0")
@@ -312,7 +304,7 @@ public class Scr_Gameplay : MonoBehaviour
 		}
 		if (v == "1")
 		{
-			isEndGamePopup = ((int)23);
+			isEndGamePopup = 23;
 		}
 		if (v == "6")
 		{
@@ -321,7 +313,7 @@ public class Scr_Gameplay : MonoBehaviour
 	}
 	public virtual void ReleaseSquareButton(object xv, object yv)
 	{
-		; if (isEndGamePopup != ((int)0))
+		if (isEndGamePopup != 0)
 		{
 			return;
 		}
@@ -333,19 +325,17 @@ public class Scr_Gameplay : MonoBehaviour
 		}
 		else
 		{
-			Scr_ChessEngine cscript = null;
-			cscript = (Scr_ChessEngine)GetComponent("Scr_ChessEngine");
+			Scr_ChessEngine cscript = GetComponent<Scr_ChessEngine>();
 			// gox/goy are kept so that a later promotion choice or hu call refers to this square.
 			gox = System.Convert.ToInt32(xv, System.Globalization.CultureInfo.InvariantCulture);
 			goy = System.Convert.ToInt32(yv, System.Globalization.CultureInfo.InvariantCulture);
-			cscript.CanPawnPromote(System.Convert.ToInt32(xv, System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToInt32(yv, System.Globalization.CultureInfo.InvariantCulture));
+			cscript.CanPawnPromote(gox, goy);
 		}
 	}
-	[RPC()]
+	[RPC]
 	public virtual void RPCCanPawnPromote(int xv, int yv)
 	{
-		Scr_ChessEngine cscript = null;
-		cscript = (Scr_ChessEngine)GetComponent("Scr_ChessEngine");
+		Scr_ChessEngine cscript = GetComponent<Scr_ChessEngine>();
 		gox = xv;
 		goy = yv;
 		cscript.CanPawnPromote(xv, yv);
@@ -353,7 +343,7 @@ public class Scr_Gameplay : MonoBehaviour
 	public virtual void EndGame(string s)
 	{
 		// Reports are dropped while a popup is open.
-		; if (isEndGamePopup != ((int)0))
+		if (isEndGamePopup != 0)
 		{
 			return;
 		}
@@ -429,7 +419,7 @@ public class Scr_Gameplay : MonoBehaviour
 		_BBGameControl.SendMessage("addMessageInfo", s);
 		// Scrolls 10 units per character to reach the end of the log. A 50-character log gives
 		// 500.
-		scrollPosition = new Vector2(((int)0), 10f * logText.Length);
+		scrollPosition = new Vector2(0, 10f * logText.Length);
 	}
 	public virtual void SetSquareTextureString(string s)
 	{
@@ -446,8 +436,8 @@ public class Scr_Gameplay : MonoBehaviour
 		}
 		else
 		{
-			int index = ((int)0);
-			for (int k = ((int)0); k < textures_pieces.Length; k++)
+			int index = 0;
+			for (int k = 0; k < textures_pieces.Length; k++)
 			{
 				// If no texture name matches, index stays 0 and textures_pieces[0] is used. The
 				// last match wins.
@@ -461,7 +451,7 @@ public class Scr_Gameplay : MonoBehaviour
 	}
 	public virtual void RemakeTable()
 	{
-		for (int i = ((int)0); i < ((int)64); i++)
+		for (int i = 0; i < 64; i++)
 		{
 			SetSquareTextureString(square_info[i]);
 		}
@@ -488,8 +478,8 @@ public class Scr_Gameplay : MonoBehaviour
 		}
 		else
 		{
-			int typep = ((int)0);
-			int typen = ((int)0);
+			int typep = 0;
+			int typen = 0;
 			// A leading "s" marks the selected square, which moves the 3D selection marker here.
 			if (cod.Substring(0, 1) == "s")
 			{
@@ -500,38 +490,30 @@ public class Scr_Gameplay : MonoBehaviour
 			// black. Any other char keeps material 0.
 			if (cod.Substring(cod.Length - 2, 1) == "w")
 			{
-				typep = ((int)3);
+				typep = 3;
 			}
 			if (cod.Substring(cod.Length - 2, 1) == "b")
 			{
-				typep = ((int)4);
+				typep = 4;
 			}
-			; pieces3D[n].renderer.material = piecesMaterials[typep];
+			pieces3D[n].renderer.material = piecesMaterials[typep];
 			// The last digit is 1-based and maps to a mesh index, so "5" uses piecesMeshes[4].
 			typen = UnityBuiltins.parseInt(cod.Substring(cod.Length - 1, 1)) - 1;
 			// Only the black piece with mesh index 1 is turned 180 degrees. Every other piece is
 			// reset to 0, so a reused square does not keep an old rotation.
 			if (typen == 1 && typep == 4)
 			{
-				int num;
-				Vector3 vector;
-				vector = pieces3D[n].transform.localEulerAngles;
-				float num2;
-				vector.y = num2 = num = ((int)180);
-				Vector3 vector2;
-				pieces3D[n].transform.localEulerAngles = vector2 = vector;
+				Vector3 vector = pieces3D[n].transform.localEulerAngles;
+				vector.y = 180;
+				pieces3D[n].transform.localEulerAngles = vector;
 			}
 			else
 			{
-				int num;
-				Vector3 vector;
-				vector = pieces3D[n].transform.localEulerAngles;
-				float num2;
-				vector.y = num2 = num = ((int)0);
-				Vector3 vector2;
-				pieces3D[n].transform.localEulerAngles = vector2 = vector;
+				Vector3 vector = pieces3D[n].transform.localEulerAngles;
+				vector.y = 0;
+				pieces3D[n].transform.localEulerAngles = vector;
 			}
-			; ((MeshFilter)pieces3D[n].GetComponent(typeof(MeshFilter))).mesh = piecesMeshes[typen];
+			pieces3D[n].GetComponent<MeshFilter>().mesh = piecesMeshes[typen];
 			pieces3D[n].renderer.enabled = true;
 		}
 	}
