@@ -28,7 +28,7 @@ public class Scr_ChessEngine : MonoBehaviour
 	private bool gameOver;
 	private Scr_Gameplay gameplay;
 
-	public virtual IEnumerator l()
+	public virtual IEnumerator NewGame()
 	{
 		StopAllCoroutines();
 		gameplay = GetComponent<Scr_Gameplay>();
@@ -56,16 +56,16 @@ public class Scr_ChessEngine : MonoBehaviour
 		yield break;
 	}
 
-	public virtual IEnumerator pw(int p)
+	public virtual IEnumerator PlayWhite(int byCpu)
 	{
-		cpuPlays[0] = p == 1 && !isNOCPU;
+		cpuPlays[0] = byCpu == 1 && !isNOCPU;
 		CpuTurn();
 		yield break;
 	}
 
-	public virtual IEnumerator pb(int p)
+	public virtual IEnumerator PlayBlack(int byCpu)
 	{
-		cpuPlays[1] = p == 1 && !isNOCPU;
+		cpuPlays[1] = byCpu == 1 && !isNOCPU;
 		CpuTurn();
 		yield break;
 	}
@@ -102,7 +102,7 @@ public class Scr_ChessEngine : MonoBehaviour
 		gameplay.ShowPromote(answer);
 	}
 
-	public virtual void hu(int x, int y)
+	public virtual void HumanMove(int x, int y)
 	{
 		int s = x + 8 * y;
 		if (board[s] * board[SIDE] > 0)

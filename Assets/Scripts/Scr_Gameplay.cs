@@ -83,7 +83,7 @@ public class Scr_Gameplay : MonoBehaviour
 			}
 		}
 		Scr_ChessEngine cscript = GetComponent<Scr_ChessEngine>();
-		StartCoroutine(cscript.l());
+		StartCoroutine(cscript.NewGame());
 	}
 	public virtual void Update()
 	{
@@ -260,7 +260,7 @@ public class Scr_Gameplay : MonoBehaviour
 		_BBGameControl.SendMessage("addMessageInfo", "CLEAN");
 		_BBGameControl.SendMessage("addMessageInfo", "Game Started WHITE Move");
 		Scr_ChessEngine cscript = GetComponent<Scr_ChessEngine>();
-		StartCoroutine(cscript.l());
+		StartCoroutine(cscript.NewGame());
 	}
 	public virtual void BtnPromotePress(object v)
 	{
@@ -282,15 +282,15 @@ public class Scr_Gameplay : MonoBehaviour
 		{
 			whitePlay = false;
 			playSideText = "You play with Black";
-			StartCoroutine(cscript.pb(0));
-			StartCoroutine(cscript.pw(1));
+			StartCoroutine(cscript.PlayBlack(0));
+			StartCoroutine(cscript.PlayWhite(1));
 		}
 		else
 		{
 			whitePlay = true;
 			playSideText = "You play with White";
-			StartCoroutine(cscript.pw(0));
-			StartCoroutine(cscript.pb(1));
+			StartCoroutine(cscript.PlayWhite(0));
+			StartCoroutine(cscript.PlayBlack(1));
 		}
 	}
 	public virtual void ShowPromote(string v)
@@ -300,7 +300,7 @@ public class Scr_Gameplay : MonoBehaviour
 		// promotion, and the move waits for the chooser. "6" means the move was rejected.
 		if (v == "0")
 		{
-			cscript.hu(gox, goy);
+			cscript.HumanMove(gox, goy);
 		}
 		if (v == "1")
 		{
@@ -326,7 +326,7 @@ public class Scr_Gameplay : MonoBehaviour
 		else
 		{
 			Scr_ChessEngine cscript = GetComponent<Scr_ChessEngine>();
-			// gox/goy are kept so that a later promotion choice or hu call refers to this square.
+			// gox/goy are kept so that a later promotion choice or HumanMove call refers to this square.
 			gox = System.Convert.ToInt32(xv, System.Globalization.CultureInfo.InvariantCulture);
 			goy = System.Convert.ToInt32(yv, System.Globalization.CultureInfo.InvariantCulture);
 			cscript.CanPawnPromote(gox, goy);
