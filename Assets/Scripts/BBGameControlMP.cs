@@ -491,31 +491,31 @@ public class BBGameControlMP : Photon.MonoBehaviour
 			
 			CancelInvoke ();
 			
-			string _loose;
-			string _win;
+			string _winner;
+			string _loser;
 			
 			if (_whoMoveLabel.text == "Move WHITE") {
-				_loose = "BLACK";
-				_win = "WHITE";
+				_winner = "BLACK";
+				_loser = "WHITE";
 			} else {
-				_loose = "WHITE";
-				_win = "BLACK";
+				_winner = "WHITE";
+				_loser = "BLACK";
 			}
 			
 			string _localPlayerCOlor;
 			
 			GameObject _go = GameObject.FindGameObjectWithTag("Player");
-			Transform _tt = _go.transform.FindChild("WHITE");
-			if (_tt != null) {
+			Transform _whiteChild = _go.transform.FindChild("WHITE");
+			if (_whiteChild != null) {
 				_localPlayerCOlor = "WHITE"; 
 			} else {
 				_localPlayerCOlor = "BLACK";
 			}
-			if (_localPlayerCOlor == _loose) {
+			if (_localPlayerCOlor == _winner) {
 					
-					int _kk = PlayerPrefs.GetInt("totWonGames");
-					_kk ++;
-					PlayerPrefs.SetInt("totWonGames",_kk);
+					int _wonGames = PlayerPrefs.GetInt("totWonGames");
+					_wonGames ++;
+					PlayerPrefs.SetInt("totWonGames",_wonGames);
 					
 					StartCoroutine("updateRanking",_go.name);
 				
@@ -525,7 +525,7 @@ public class BBGameControlMP : Photon.MonoBehaviour
 			
 			DummyGamePlay.SetActive(false);
 			POPUpCompleteWindows.SetActive(true);
-			_POPUpLabelInfo.text = _win + " Move out of time - Game won by : " + _loose;
+			_POPUpLabelInfo.text = _loser + " Move out of time - Game won by : " + _winner;
 			
 			popUpWindowExitOnClose = true;
 			
@@ -542,31 +542,31 @@ public class BBGameControlMP : Photon.MonoBehaviour
 		Debug.Log("[BBGameControlMP][gestEndGame] currentHasToMove : " + currentHasToMove);
 			CancelInvoke ();
 		
-		string _loose;
-		string _win;
+		string _winner;
+		string _loser;
 		
 		if (_whoMoveLabel.text == "Move WHITE") {
-			_loose = "BLACK";
-			_win = "WHITE";
+			_winner = "BLACK";
+			_loser = "WHITE";
 		} else {
-			_loose = "WHITE";
-			_win = "BLACK";
+			_winner = "WHITE";
+			_loser = "BLACK";
 		}
 
 		string _localPlayerCOlor;
 		
 		GameObject _go = GameObject.FindGameObjectWithTag("Player");
-		Transform _tt = _go.transform.FindChild("WHITE");
-		if (_tt != null) {
+		Transform _whiteChild = _go.transform.FindChild("WHITE");
+		if (_whiteChild != null) {
 			_localPlayerCOlor = "WHITE"; 
 		} else {
 			_localPlayerCOlor = "BLACK";
 		}
-		if (_localPlayerCOlor == _loose) {
+		if (_localPlayerCOlor == _winner) {
 	
-			int _kk = PlayerPrefs.GetInt("totWonGames");
-			_kk ++;
-			PlayerPrefs.SetInt("totWonGames",_kk);
+			int _wonGames = PlayerPrefs.GetInt("totWonGames");
+			_wonGames ++;
+			PlayerPrefs.SetInt("totWonGames",_wonGames);
 			
 			StartCoroutine("updateRanking",_go.name);
 			
@@ -576,7 +576,7 @@ public class BBGameControlMP : Photon.MonoBehaviour
 
 		DummyGamePlay.SetActive(false);
 		POPUpCompleteWindows.SetActive(true);
-		_POPUpLabelInfo.text = "End Game by Checkmate WINNER : " + _loose;
+		_POPUpLabelInfo.text = "End Game by Checkmate WINNER : " + _winner;
 		
 		popUpWindowExitOnClose = true;
 		
