@@ -50,40 +50,32 @@ public class BBFinalScore : MonoBehaviour {
 			
 		} else {
 			// we have got the string, split it with the newline delimiter to get each single high score
-			string dataString = www.text;
-			
-			string str = null;
-			string[] strArr = null;
-			int count = 0;
-			
-			str = dataString;
-			char[] splitchar = { '\n' };
-			strArr = str.Split(splitchar);
+			string[] strArr = www.text.Split('\n');
 			
 			
 			GameObject item = NGUITools.AddChild(NGUItableRoot, NGUItableItem);
 			item.transform.FindChild("LabelValue").GetComponent<UILabel>().text = "POS - NIK - WON - COUNTRY"; 
 			
-			int Bcount=0;
-			while(Bcount <= strArr.Length-1) {
-				string cc = strArr[Bcount];
-				if (cc.Length > 5) {
-					int idxDuePunti = cc.IndexOf(":");
+			int rowIndex=0;
+			while(rowIndex <= strArr.Length-1) {
+				string row = strArr[rowIndex];
+				if (row.Length > 5) {
+					int idxDuePunti = row.IndexOf(":");
 
-					string _cc = cc.Substring(idxDuePunti+1);
+					string countryCode = row.Substring(idxDuePunti+1);
 					item = NGUITools.AddChild(NGUItableRoot, NGUItableItem);
-					item.transform.FindChild("LabelValue").GetComponent<UILabel>().text = strArr[Bcount]; 
+					item.transform.FindChild("LabelValue").GetComponent<UILabel>().text = strArr[rowIndex]; 
 					Texture2D tex;
-					if (_cc == "XX") {
+					if (countryCode == "XX") {
 						
 						 tex = Resources.Load("NULL") as Texture2D;
 					} else {
-						tex = Resources.Load(_cc) as Texture2D;
+						tex = Resources.Load(countryCode) as Texture2D;
 					}
 					item.transform.FindChild("img").GetComponent<UITexture>().mainTexture = tex; 
 					
 				}
-				Bcount++;
+				rowIndex++;
 
 			}
 			
