@@ -2,7 +2,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// The rules, reports and answers that the jobs rest on.
+// The rules, reports and answers that the games rest on.
 public class RuleTests
 {
 	[Fact]

@@ -5,8 +5,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// One test a job of shared/jobs.md, played at the example host.
-public class JobTests
+// What a player does in each part of the game, played at the example host.
+public class GameTests
 {
 	[Fact]
 	public void MenuLoadsTheTickedGameAndTheIntroBoardIgnoresTaps()
